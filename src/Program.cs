@@ -166,6 +166,12 @@ public partial class KaribuSetup : Form
     /// </summary>
     public void MoveProgressBar(int step = 1)
     {
+        // The flow calls this from background tasks; the bar belongs to the form's thread.
+        if (InvokeRequired)
+        {
+            Invoke(new Action<int>(MoveProgressBar), step);
+            return;
+        }
         pBar.Width = 400;
         pBar.Height = 20;
         pBar.Step = step;
@@ -177,6 +183,11 @@ public partial class KaribuSetup : Form
     /// </summary>
     public void pauseProgressBar()
     {
+        if (InvokeRequired)
+        {
+            Invoke(new Action(pauseProgressBar));
+            return;
+        }
         pBar.Width = 0;
         pBar.Height = 0;
         pBar.Step = 1;
@@ -290,7 +301,7 @@ public partial class KaribuSetup : Form
 
             //delete the setup from the startup folder
             string profile = Environment.GetFolderPath(Environment.SpecialFolder.Startup);
-            var shortCutPath = profile + @"\KaribuSetup.lnk";
+            var shortCutPath = profile + @"\karibu-setup.lnk";
             File.Delete(shortCutPath);
 
             buttonNext.Size = new System.Drawing.Size(100, 30);
@@ -694,8 +705,9 @@ public partial class KaribuSetup : Form
 
     public void InstallXamppClick()
     {
-        //run xampp installtion in another thread
-        Task task = Task.Run(this.InstallXampp);
+        //run xampp installtion, then trim the path to its folder before the files are copied into it
+        InstallXampp();
+        pathToXampp = GetPathToXampp();
         mylab.Text = "Click next to run the karibuSetup Thread ";
         Console.WriteLine(mylab.Text);
 
@@ -1062,4 +1074,5 @@ public partial class KaribuSetup : Form
         void Resolve(IntPtr hwnd, int fFlags);
         void SetPath([MarshalAs(UnmanagedType.LPWStr)] string pszFile);
     }
+
 }
