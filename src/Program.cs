@@ -1075,4 +1075,14 @@ public partial class KaribuSetup : Form
         void SetPath([MarshalAs(UnmanagedType.LPWStr)] string pszFile);
     }
 
+#if !STUBS
+    /// <summary>
+    /// The shell's ShellLink COM class; CreateShortCut uses it through IShellLink and IPersistFile.
+    /// </summary>
+    [ComImport]
+    [Guid("00021401-0000-0000-C000-000000000046")]
+    internal class ShellLink
+    {
+    }
+#endif
 }
