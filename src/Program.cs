@@ -47,7 +47,8 @@ public partial class KaribuSetup : Form
 
     /// <summary>
     /// Without admin rights it relaunches itself through the "runas" verb, blocks until that copy
-    /// exits, then quits. With admin rights it starts the install immediately on a background task.
+    /// exits, then quits. With admin rights it starts the install on a background task as soon as
+    /// the form is shown.
     /// </summary>
     public KaribuSetup()
     {
@@ -137,8 +138,16 @@ public partial class KaribuSetup : Form
             proc.Verb = "runas";
             
 
-            Process process = Process.Start(proc);
-            process.WaitForExit();
+            try
+            {
+                Process process = Process.Start(proc);
+                process.WaitForExit();
+            }
+            catch (Exception error)
+            {
+                // Start throws when the elevation prompt is declined.
+                Console.WriteLine("Error starting the setup as admin" + error.Message);
+            }
 
             try
             {
@@ -152,11 +161,11 @@ public partial class KaribuSetup : Form
         else
         {
 
-            // Started before the label text below is set, so the task may already be writing to
-            // the form.
-            Task task = Task.Run(this.runKaribuSetup);
             mylab.Text = "Karibu installer has started as administarator";
             Console.WriteLine(mylab.Text);
+            // Started once the form is shown, so that the flow can hand its changes of the controls
+            // to the form's thread.
+            this.Shown += (sender, e) => { Task task = Task.Run(this.runKaribuSetup); };
 
         }
     }
@@ -219,6 +228,11 @@ public partial class KaribuSetup : Form
             Console.WriteLine("Xampp Folder not found Starting Xampp installation");
             InstallXampp();
             Console.WriteLine("Finished running xampp installation");
+            // With no server found there is no path to trim or copy into; the label says so.
+            if (pathToXampp == "")
+            {
+                return;
+            }
             // pathToXampp holds the executable path here, so this trims it to its folder.
             pathToXampp = GetPathToXampp();
             Console.WriteLine("Xampp Path is " + pathToXampp);
@@ -243,12 +257,16 @@ public partial class KaribuSetup : Form
             }
             else
             {
-                buttonNext.Size = new System.Drawing.Size(100, 30);
-                pauseProgressBar();
-                mylab.Text = "There is an already existing xampp installation that needs to be unistalled. Click next to proceed";
-                Console.WriteLine(mylab.Text);
-                buttonNext.Text = "Next";
-                buttonNext.Click += new System.EventHandler(this.unistallCurrentVersionOfXampp);
+                // The flow runs on background tasks; the controls belong to the form's thread.
+                Invoke(new Action(() =>
+                {
+                    buttonNext.Size = new System.Drawing.Size(100, 30);
+                    pauseProgressBar();
+                    mylab.Text = "There is an already existing xampp installation that needs to be unistalled. Click next to proceed";
+                    Console.WriteLine(mylab.Text);
+                    buttonNext.Text = "Next";
+                    buttonNext.Click += new System.EventHandler(this.unistallCurrentVersionOfXampp);
+                }));
                 Application.DoEvents();
             }
         }
@@ -296,7 +314,7 @@ public partial class KaribuSetup : Form
 
         if (serverStarted)
         {
-            mylab.Text = "Installation Complete";
+            Invoke(new Action(() => mylab.Text = "Installation Complete"));
             Console.WriteLine("Finished installing the database, After running the link " + InstallationRoute);
 
             //delete the setup from the startup folder
@@ -304,22 +322,28 @@ public partial class KaribuSetup : Form
             var shortCutPath = profile + @"\karibu-setup.lnk";
             File.Delete(shortCutPath);
 
-            buttonNext.Size = new System.Drawing.Size(100, 30);
-            buttonNext.Text = "Launch Karibu";
-            pauseProgressBar();
+            Invoke(new Action(() =>
+            {
+                buttonNext.Size = new System.Drawing.Size(100, 30);
+                buttonNext.Text = "Launch Karibu";
+                pauseProgressBar();
 
-            buttonNext.Click += new System.EventHandler(this.LaunchKaribuApplication);
-            buttonPrevious.Size = new System.Drawing.Size(0, 0);
+                buttonNext.Click += new System.EventHandler(this.LaunchKaribuApplication);
+                buttonPrevious.Size = new System.Drawing.Size(0, 0);
+            }));
             
         }
         else {
             // The startup shortcut lets the setup run again after the reboot below.
             CopyKaribuFIleToStartup();
-            mylab.Text = "Consider restarting your Computer for the setup to complete";
+            Invoke(new Action(() => mylab.Text = "Consider restarting your Computer for the setup to complete"));
             Console.WriteLine(mylab.Text);
 
-            buttonNext.Size = new System.Drawing.Size(100, 30);
-            buttonNext.Text = "Restart PC";
+            Invoke(new Action(() =>
+            {
+                buttonNext.Size = new System.Drawing.Size(100, 30);
+                buttonNext.Text = "Restart PC";
+            }));
 
             // "-r -t 0" restarts the machine with no delay.
             startProgram("shutdown.exe", true, "-r -t 0");
@@ -368,8 +392,9 @@ public partial class KaribuSetup : Form
             WebRequestObject.Method = "HEAD";
 
             HttpWebResponse Response = WebRequestObject.GetResponse() as HttpWebResponse;
+            HttpStatusCode statusCode = Response.StatusCode;
             Response.Close();
-            return (Response.StatusCode == HttpStatusCode.OK);
+            return (statusCode == HttpStatusCode.OK);
         }
         catch
         {
@@ -529,7 +554,7 @@ public partial class KaribuSetup : Form
             return;
         }
 
-        mylab.Text = "Copying Files...";
+        Invoke(new Action(() => mylab.Text = "Copying Files..."));
         Console.WriteLine(mylab.Text);
         string sourceDirectory = Directory.GetCurrentDirectory();
         string sourceFile = "";
@@ -688,7 +713,7 @@ public partial class KaribuSetup : Form
     //method to unistall Xampp
     public void ProceedToUnistallCurrentVersionOfXampp()
     {
-        mylab.Text = "Unistalling the current version of xampp, please wait...";
+        Invoke(new Action(() => mylab.Text = "Unistalling the current version of xampp, please wait..."));
         Console.WriteLine(mylab.Text);
 
 
@@ -697,9 +722,9 @@ public partial class KaribuSetup : Form
         {
             Directory.Delete(directoryToDelete, true);
         }
-        mylab.Text = "FInished unistalling xampp. ";
+        Invoke(new Action(() => mylab.Text = "FInished unistalling xampp. "));
         Console.WriteLine(mylab.Text);
-        buttonNext.Text = "Install Xampp";
+        Invoke(new Action(() => buttonNext.Text = "Install Xampp"));
         InstallXamppClick();
     }
 
@@ -707,8 +732,12 @@ public partial class KaribuSetup : Form
     {
         //run xampp installtion, then trim the path to its folder before the files are copied into it
         InstallXampp();
+        if (pathToXampp == "")
+        {
+            return;
+        }
         pathToXampp = GetPathToXampp();
-        mylab.Text = "Click next to run the karibuSetup Thread ";
+        Invoke(new Action(() => mylab.Text = "Click next to run the karibuSetup Thread "));
         Console.WriteLine(mylab.Text);
 
         RunKaribuSetupThreadClick();
@@ -722,23 +751,23 @@ public partial class KaribuSetup : Form
     public void InstallXampp()
     {
 
-        mylab.Text = "Installing xampp. Please wait...";
+        Invoke(new Action(() => mylab.Text = "Installing xampp. Please wait..."));
         Console.WriteLine(mylab.Text);
 
-        startProgram(setUpPath + @"\xampp.exe", true, @" --unattendedmodeui minimal    --disable-components xampp_mercury,xampp_tomcat,xampp_webalizer    --mode unattended   --launchapps 0    --prefix D:\test");
+        startProgram(setUpPath + @"\xampp.exe", true, @" --unattendedmodeui minimal    --disable-components xampp_mercury,xampp_tomcat,xampp_webalizer    --mode unattended   --launchapps 0    --prefix " + Environment.GetEnvironmentVariable("SystemDrive") + @"\test");
 
-        mylab.Text = "Finished Installing xampp..";
+        Invoke(new Action(() => mylab.Text = "Finished Installing xampp.."));
         Console.WriteLine(mylab.Text);
         
         pathToXampp = LookForxamppDirectory();
         if (pathToXampp != "")
         {
-            mylab.Text = "Xampp pah has been set";
+            Invoke(new Action(() => mylab.Text = "Xampp pah has been set"));
             Console.WriteLine(mylab.Text);
         }
         else
         {
-            mylab.Text = "Failed to find xampp path";
+            Invoke(new Action(() => mylab.Text = "Failed to find xampp path"));
             Console.WriteLine(mylab.Text);
         }
 
@@ -800,12 +829,12 @@ public partial class KaribuSetup : Form
     public string GetPathToXampp()
     {
         string[] pathToXamppArrar = pathToXampp.Split(new[] { "xampp-control.exe" }, StringSplitOptions.None);
-        mylab.Text = pathToXamppArrar[0];
+        Invoke(new Action(() => mylab.Text = pathToXamppArrar[0]));
         Console.WriteLine(mylab.Text);
         // Drops the trailing backslash left by the split, so later code can append paths that
         // start with "\".
         var  newPath = pathToXamppArrar[0].Remove(pathToXamppArrar[0].Length - 1);
-        mylab.Text = "Path to xampp is " + newPath;
+        Invoke(new Action(() => mylab.Text = "Path to xampp is " + newPath));
         Console.WriteLine(mylab.Text);
         return newPath;
     }

@@ -27,7 +27,7 @@ sealed class SetupRun : IDisposable
     /// Lays out a server folder with the xampp.exe stand-in, with the app in it when withApp.
     public void InstallServer(bool withApp)
     {
-        Run(Folder + "/xampp.exe", @"--prefix D:\test");
+        Run(Folder + "/xampp.exe", "--prefix " + Server);
         if (withApp)
         {
             Directory.CreateDirectory(Server + "/htdocs/karibu-pms-lite");
