@@ -165,7 +165,7 @@ public partial class KaribuSetup : Form
             Console.WriteLine(mylab.Text);
             // Started once the form is shown, so that the flow can hand its changes of the controls
             // to the form's thread.
-            this.Shown += (sender, e) => { Task task = Task.Run(this.runKaribuSetup); };
+            this.Shown += (sender, e) => Task.Run(this.runKaribuSetup);
 
         }
     }
@@ -209,7 +209,7 @@ public partial class KaribuSetup : Form
         buttonNext.Click -= firstClickOfNext;
         buttonNext.Size = new System.Drawing.Size(0, 0);
 
-        Task task = Task.Run(this.runKaribuSetup);
+        Task.Run(this.runKaribuSetup);
 
     }
 
@@ -253,7 +253,7 @@ public partial class KaribuSetup : Form
                 Console.WriteLine("Your path to xampp is " + pathToXampp);
 
                 //install the database
-                Task task = Task.Run(this.RunInstallDatabaseThread);
+                Task.Run(this.RunInstallDatabaseThread);
             }
             else
             {
@@ -431,7 +431,6 @@ public partial class KaribuSetup : Form
     {
         //Read the php.ini file and add the ioncube loader as a zend_extension
 
-        string currentPath = Directory.GetCurrentDirectory();
         string phpIni = pathToXampp + @"\php\php.ini";
 
         string text = File.ReadAllText(phpIni);
@@ -536,7 +535,6 @@ public partial class KaribuSetup : Form
     public void CopyKaribuFIleToStartup()
     {
         string profile = Environment.GetFolderPath(Environment.SpecialFolder.Startup);
-        string currentPath = Directory.GetCurrentDirectory();
         Console.WriteLine("Creating the setup in the startup for restart");
         CreateShortCut(setUpPath + @"\KaribuSetup.exe", profile, "karibu-setup", "karibu-setup shortcut");
     }
@@ -674,7 +672,7 @@ public partial class KaribuSetup : Form
     {
         Console.WriteLine("Copying Files." + DestinationPath);
         //Now Create all of the directories
-        DirectoryInfo dir = Directory.CreateDirectory(DestinationPath);
+        Directory.CreateDirectory(DestinationPath);
         try
         {
             foreach (string dirPath in Directory.GetDirectories(SourcePath, "*",
@@ -707,7 +705,7 @@ public partial class KaribuSetup : Form
         buttonNext.Click -= unistallCurrentVersionOfXampp;
         buttonNext.Size = new System.Drawing.Size(0, 0);
 
-        Task task = Task.Run(this.ProceedToUnistallCurrentVersionOfXampp);
+        Task.Run(this.ProceedToUnistallCurrentVersionOfXampp);
     }
 
     //method to unistall Xampp
@@ -849,10 +847,7 @@ public partial class KaribuSetup : Form
         var pathTofile = "";
         String fileToSearch = "xampp-control";
         bool searchInFileOrFolder = true;
-        List<String> searchDirectories = new List<String>();
- 
-
-        searchDirectories=listAllDrives();
+        List<String> searchDirectories = listAllDrives();
 
         foreach (String searchDirectory in searchDirectories)
         {
@@ -1042,7 +1037,7 @@ public partial class KaribuSetup : Form
 
     public static Image resizeImage(Image imgToResize, Size size)
     {
-        return (Image)(new Bitmap(imgToResize, size));
+        return new Bitmap(imgToResize, size);
     }
 
     private void buttonNextClick(object sender, EventArgs e)
@@ -1054,7 +1049,7 @@ public partial class KaribuSetup : Form
     {
         if (MessageBox.Show("Installation is in progress. Are you sure you want to cancel it?", "Question", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
         {
-            Task task = Task.Run(this.exitProgram);
+            Task.Run(this.exitProgram);
         }
     }
 
@@ -1064,8 +1059,7 @@ public partial class KaribuSetup : Form
     /// </summary>
     static public void Main()
     {
-        int hWnd;
-        hWnd = GetConsoleWindow();
+        int hWnd = GetConsoleWindow();
         ShowWindow(hWnd, 0);
 
         Application.EnableVisualStyles();
