@@ -844,21 +844,21 @@ public partial class KaribuSetup : Form
     /// </summary>
     public string LookForxamppDirectory()
     {
-        var pathTofile = "";
+        var pathToFile = "";
         String fileToSearch = "xampp-control";
         bool searchInFileOrFolder = true;
         List<String> searchDirectories = listAllDrives();
 
         foreach (String searchDirectory in searchDirectories)
         {
-            pathTofile = SearchForFileinDirectory(searchDirectory, fileToSearch, searchInFileOrFolder, 0);
-            if( pathTofile.ToLower().Contains(fileToSearch))
+            pathToFile = SearchForFileinDirectory(searchDirectory, fileToSearch, searchInFileOrFolder, 0);
+            if( pathToFile.ToLower().Contains(fileToSearch))
             {
                 break;
             }
         }
 
-        return pathTofile;
+        return pathToFile;
     }
 
     /// <summary>
@@ -878,13 +878,13 @@ public partial class KaribuSetup : Form
         string extensionToSearch = "*";
         string sExe = "*.exe";
         
-        String pathToXampp = "";
+        String pathToFile = "";
         MoveProgressBar();
 
         // if we are going too deep in directory search then stop
         if (stackCall == 3)
         {
-            return pathToXampp;
+            return pathToFile;
         }
 
         try
@@ -909,17 +909,17 @@ public partial class KaribuSetup : Form
             foreach (DirectoryInfo folder in folders)
             {
 
-                // //Two options here, if we're wanting to retrieve the path we HAVE to do it on the folders.
+                //Two options here, if we're wanting to retrieve the path we HAVE to do it on the folders.
                 if (!searchInFileOrFolder && folder.FullName.ToLower().Contains(fileToSearch.ToLower()))
                 {
                     return folder.FullName;
                 }
 
-                // //Recursion call, if we found it then no need to search through more directories.
-                pathToXampp = SearchForFileinDirectory(folder.FullName, fileToSearch, searchInFileOrFolder, stackCall);
-                if (pathToXampp.ToLower().Contains(fileToSearch.ToLower()))
+                //Recursion call, if we found it then no need to search through more directories.
+                pathToFile = SearchForFileinDirectory(folder.FullName, fileToSearch, searchInFileOrFolder, stackCall);
+                if (pathToFile.ToLower().Contains(fileToSearch.ToLower()))
                 {
-                    return pathToXampp;
+                    return pathToFile;
                 }
             }
         }
@@ -929,24 +929,24 @@ public partial class KaribuSetup : Form
             
         }
 
-        return pathToXampp;
+        return pathToFile;
     }
 
     public List<string> listAllDrives()
     {
-        List<String> Drivestring = new List<string>();
+        List<String> driveNames = new List<string>();
         DriveInfo[] drives = DriveInfo.GetDrives();
 
         foreach (DriveInfo drive in drives)
         {
             if (drive.IsReady)
             {
-                Drivestring.Add(drive.Name);
+                driveNames.Add(drive.Name);
 
             }
 
         }
-        return Drivestring;
+        return driveNames;
     }
 
     /// <summary>
