@@ -3,13 +3,13 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// One test a job of ../shared/JOBS.md, each on the built setup started as the README does.
-public class JobTests
+// Each test runs the built setup as the README starts it.
+public class SetupTests
 {
     const string DatabaseInstalled = "Finished installing the database";
 
     [Fact]
-    public void Job1_StartsTheInstallAsAdministrator()
+    public void StartsTheInstallAsAdministrator()
     {
         using (var setup = new SetupRun())
         {
@@ -20,7 +20,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job2_NotAdministratorAsksForAdminAndRelaunches()
+    public void NotAdministratorAsksForAdminAndRelaunches()
     {
         using (var setup = new SetupRun())
         {
@@ -34,7 +34,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job3And4_FreshInstallThenDatabaseInstall()
+    public void FreshInstallThenDatabaseInstall()
     {
         using (var setup = new SetupRun())
         {
@@ -51,7 +51,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job5_ServerUnreachableRegistersTheSetupAndRestarts()
+    public void ServerUnreachableRegistersTheSetupAndRestarts()
     {
         using (var setup = new SetupRun())
         {
@@ -66,7 +66,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job6_NextReplacesAnXamppWithoutTheApp()
+    public void NextReplacesAnXamppWithoutTheApp()
     {
         using (var setup = new SetupRun())
         {
@@ -86,7 +86,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job7_LaunchKaribuStartsTheClientAndExits()
+    public void LaunchKaribuStartsTheClientAndExits()
     {
         using (var setup = new SetupRun())
         {
@@ -100,7 +100,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job8_CancelAsksAndOnlyYesExits()
+    public void CancelAsksAndOnlyYesExits()
     {
         using (var setup = new SetupRun())
         {
@@ -120,7 +120,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job9_ResumeKeepsPhpIniAndRemovesTheRestartShortcut()
+    public void ResumeKeepsPhpIniAndRemovesTheRestartShortcut()
     {
         using (var setup = new SetupRun())
         {
@@ -128,7 +128,7 @@ public class JobTests
             string phpIni = SetupRun.Server + "/php/php.ini";
             File.WriteAllText(phpIni, "zend_extension = \"/test\\php\\ioncube\\ioncube_loader_win_5.4.dll\"\n[PHP]\n");
             Directory.CreateDirectory(SetupRun.Server + "/mysql/data/hotelsys_efris");
-            // Under Mono the Startup folder is "", so job 4 deletes the shortcut of job 5 at this path.
+            // Under Mono the Startup folder is "", so the shortcut made for the restart lies at this path.
             File.WriteAllText("/karibu-setup.lnk", "");
             setup.Start();
             Assert.True(setup.WaitFor(DatabaseInstalled, 90), setup.Output);
